@@ -64,7 +64,11 @@ public class GameHost {
                 MethodInfo method = component.GetType().GetMethod(member[1]);
                 ParameterInfo[] parameters = method?.GetParameters();
                 if (method == null || parameters.Length > 1 || (parameters.Length == 1) != (value != null)) return "cannot call " + target[0] + "\n" + Screen();
-                method.Invoke(component, parameters.Select(p => Convert.ChangeType(value, p.ParameterType, CultureInfo.InvariantCulture)).ToArray());
+                try {
+                    method.Invoke(component, parameters.Select(p => Convert.ChangeType(value, p.ParameterType, CultureInfo.InvariantCulture)).ToArray());
+                } catch (TargetInvocationException e) {
+                    Debug.Log(e.InnerException);
+                }
             } else {
                 FieldInfo field = component.GetType().GetField(member[1]);
                 if (field == null || value == null) return "cannot set " + target[0] + "\n" + Screen();
