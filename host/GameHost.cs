@@ -19,6 +19,9 @@ public class GameHost {
     public SceneHighScore highScore;
     public SceneTitle title;
     public CriAtomSource audio;
+    static readonly Dictionary<string, KeyCode> Keys = new Dictionary<string, KeyCode> {
+        { "left", KeyCode.LeftArrow }, { "right", KeyCode.RightArrow }, { "up", KeyCode.UpArrow },
+        { "down", KeyCode.DownArrow }, { "space", KeyCode.Space } };
     readonly List<GameObject> listed = new List<GameObject>();
     readonly List<GameObject> menu = new List<GameObject>();
     GameObject mainUI, gameClearUI, highScoreUI, hpBonus, techBonus, totalBonus, banner;
@@ -36,10 +39,7 @@ public class GameHost {
     public string Run(string line) {
         string[] words = line.Trim().Split(new[] { ' ' }, 2);
         string rest = words.Length > 1 ? words[1] : "";
-        var keys = new Dictionary<string, KeyCode> {
-            { "left", KeyCode.LeftArrow }, { "right", KeyCode.RightArrow }, { "up", KeyCode.UpArrow },
-            { "down", KeyCode.DownArrow }, { "space", KeyCode.Space } };
-        if (keys.TryGetValue(words[0], out KeyCode key)) {
+        if (Keys.TryGetValue(words[0], out KeyCode key)) {
             Frames(rest == "" ? 1 : Seconds(rest), key);
             Frames(1);
         } else if (words[0] == "wait") {

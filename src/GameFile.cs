@@ -25,6 +25,7 @@ public static class GameFile {
     public static string Load(string name, string key) {
         try {
             string json = RijndaelEncryption.Decrypt(File.ReadAllText(PathOf(name)), key);
+            // Under a wrong key the padding may pass by chance: such bytes are no JSON and fail here.
             SaveData.CreateFromJSON(json);
             return json;
         } catch (Exception e) {

@@ -7,7 +7,7 @@ using System.Reflection;
 using Newtonsoft.Json;
 
 namespace UnityEngine {
-    public enum KeyCode { None, Return, Space, UpArrow, DownArrow, RightArrow, LeftArrow }
+    public enum KeyCode { Space, UpArrow, DownArrow, RightArrow, LeftArrow }
 
     public struct Vector2 {
         public float x, y;
@@ -140,7 +140,7 @@ namespace UnityEngine {
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
         internal static string pending;
-        public static int frameCount;
+        internal static int frameCount;
 
         public static IEnumerable<MonoBehaviour> Behaviours => behaviours;
         public static void AddScene(string name, Action build) { scenes[name] = build; }
