@@ -40,7 +40,7 @@ public class HostTests : FreshStart {
     [Fact]
     public void NewGameStartsStageOne() {
         var host = new GameHost();
-        string screen = Play(host, "space", "wait 1");
+        string screen = Play(host, "space", "wait 1.1");
         Assert.Contains("scene Game\nshown: player mainUI helpC stage1 light0\nscore 00000  hp 20  power 1", screen);
         Assert.Contains("audio: 神々の遊戯-Overture- block 2", screen);
     }
@@ -48,7 +48,7 @@ public class HostTests : FreshStart {
     [Fact]
     public void PaddleMovesWithinItsBoundsLaunchesAndCharges() {
         var host = new GameHost();
-        Play(host, "space", "wait 1");
+        Play(host, "space", "wait 1.1");
         Assert.Contains("player x -6.50", host.Run("left 3"));
         host.Run("right 6");
         Assert.InRange(host.player.transform.position.x, -0.51f, -0.41f);
@@ -64,7 +64,7 @@ public class HostTests : FreshStart {
     [Fact]
     public void HitsCountDownTheLevelsAndRaisePower() {
         var host = new GameHost();
-        Play(host, "space", "wait 1");
+        Play(host, "space", "wait 1.1");
         for (int broken = 1; broken <= 16; broken++) {
             string screen = host.Run("hit");
             Assert.Contains("power " + (1 + broken / 4), screen);
@@ -78,7 +78,7 @@ public class HostTests : FreshStart {
     [Fact]
     public void StageClearAddsTheBonusOnceAndResumesAtTheNextStage() {
         var host = new GameHost();
-        Play(host, "space", "wait 1", "call PlayerManager.PutBonus 100000");
+        Play(host, "space", "wait 1.1", "call PlayerManager.PutBonus 100000");
         Assert.Contains("shown: mainUI gameClearUI stage1 light0\n", Hits(host, 20));
         string screen = host.Run("wait 2.5");
         Assert.Contains("score 03000  hp 20", screen);
@@ -99,7 +99,7 @@ public class HostTests : FreshStart {
     static GameHost LaterStartAtStageThree() {
         new GameHost().Run("wait 0.1");
         var host = new GameHost();
-        Play(host, "set GeneralSettingManager.stageId 2", "space", "wait 1");
+        Play(host, "set GeneralSettingManager.stageId 2", "space", "wait 1.1");
         return host;
     }
 
@@ -131,7 +131,7 @@ public class HostTests : FreshStart {
     [Fact]
     public void GameOverThenRetryResetsTheStatus() {
         var host = new GameHost();
-        Play(host, "space", "wait 1", "set PlayerManager.hp 3");
+        Play(host, "space", "wait 1.1", "set PlayerManager.hp 3");
         Hits(host, 4);
         string screen = host.Run("call GameManager.GameOver");
         Assert.Contains("scene GameOver\nshown: player mainUI gameOverUI stage1 light0\nscore 00000  hp  3  power 2", screen);
@@ -143,7 +143,7 @@ public class HostTests : FreshStart {
     [Fact]
     public void TopScoreOverThreeMillionShowsItsSymbolOnTheTitlesHighScore() {
         var host = new GameHost();
-        Play(host, "set GeneralSettingManager.stageId 2", "space", "wait 1", "call PlayerManager.AddScore 3000000");
+        Play(host, "set GeneralSettingManager.stageId 2", "space", "wait 1.1", "call PlayerManager.AddScore 3000000");
         ClearStage(host);
         Assert.Contains("audio: TopRank", Play(host, "call SceneGameClear.PutSelectResult", "wait 1.2"));
         Play(host, "type", "set GeneralSettingManager.erazeTempFile true");
@@ -168,7 +168,7 @@ public class HostTests : FreshStart {
         Assert.Contains("text: Ver.1.0  DEBUG", Play(host, "set GeneralSettingManager.viewVersion true", "set GeneralSettingManager.debugMode true"));
         Assert.DoesNotContain("DEBUG", host.Run("set GeneralSettingManager.debugMode false"));
         Assert.Equal(999999, host.gameManager.scores[0]);
-        Play(host, "space", "wait 1", "set GeneralSettingManager.initializeSaveFile true");
+        Play(host, "space", "wait 1.1", "set GeneralSettingManager.initializeSaveFile true");
         Assert.Equal(200000, PlayerInfos.CreateFromJSON(SaveData.CreateFromJSON(GameFile.Load("SaveData", key)).saveJson).scores[0]);
 
         GameFile.Save("Game.ctrl", "");

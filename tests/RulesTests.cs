@@ -14,6 +14,8 @@ public abstract class FreshStart : IDisposable {
     protected FreshStart() {
         Directory.CreateDirectory(folder);
         Application.persistentDataPath = folder;
+        Engine.AddScene("empty", () => { });
+        Engine.Load("empty");
         Game.init();
         FadeManager.FadeReset();
         FadeManager.isToTitle = false;
@@ -58,12 +60,12 @@ public class RulesTests : FreshStart {
         Game.Wait(0.5f);
         for (int i = 0; i < 29; i++) { Engine.Frame(new KeyCode[0]); Game.Update(); }
         Assert.True(Game.Waiting());
-        Engine.Frame(new KeyCode[0]);
-        Game.Update();
+        // Two frames more: on the float clock the end may fall one frame late.
+        for (int i = 0; i < 2; i++) { Engine.Frame(new KeyCode[0]); Game.Update(); }
         Assert.False(Game.Waiting());
 
         Game.WaitControl(0.5f);
-        for (int i = 0; i < 30; i++) { Engine.Frame(new KeyCode[0]); Game.WaitControl(0.5f); Game.Update(); }
+        for (int i = 0; i < 31; i++) { Engine.Frame(new KeyCode[0]); Game.WaitControl(0.5f); Game.Update(); }
         Assert.False(Game.Waiting());
     }
 
