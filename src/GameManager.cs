@@ -60,8 +60,8 @@ public class GameManager : MonoBehaviour {
     private bool lightSetting;
 
     /// <summary>
-    /// A readable SaveData fills the score table. A missing file is created with defaults, so later
-    /// reads find a file.
+    /// A readable SaveData fills the score table. A missing or unreadable file is written anew with
+    /// the default table, which also fills the score table, so later reads find a valid file.
     /// </summary>
     void Start() {
         Debug.Log("*Game Start!*");
@@ -481,18 +481,19 @@ public class GameManager : MonoBehaviour {
         Log.Int(r.scores);
     }
     /// <summary>
-    /// Overwrites SaveData with defaults, discarding the ranked scores.
+    /// Overwrites SaveData and the score table with defaults, discarding the ranked scores.
     /// </summary>
     private void MakeSaveData() {
         //編集用パスフレーズ
         string codeB = gsm.code1 + gsm.mainCode + gsm.code2;
         PlayerInfos saveData = new PlayerInfos();
         GameFile.Save("SaveData", GameFile.MakeSaveData(saveData, codeB));
+        saveData.scores.CopyTo(scores, 0);
     }
     private void ReadSaveData() {
         string codeB = gsm.code1 + gsm.mainCode + gsm.code2;
         SaveData saveData = SaveData.CreateFromJSON(GameFile.Load("SaveData", codeB));
-        // scores changes only when the checksum matches, and needs at least 5 stored scores.
+        // A file whose checksum fails is replaced with the defaults. Needs at least 5 stored scores.
         if (GameFile.CheckSum(saveData)) {
             Debug.Log("Save CheckSum:OK.");
             PlayerInfos sData = PlayerInfos.CreateFromJSON(saveData.saveJson);
@@ -502,6 +503,8 @@ public class GameManager : MonoBehaviour {
             ViewAllDataLog(sData);
             Debug.Log("**********Scores*************");
             Debug.Log(scores[0]);
+        } else {
+            MakeSaveData();
         }
     }
     /// <summary>

@@ -26,10 +26,11 @@ public class NumberBonusUI : MonoBehaviour
     private int[] values(){
         int[] nflg = new int[10];
         // Crossing one million widens this instance to 7 digits for good, since maxDigits itself
-        // changes. Later calls then read playerInfos.scores.
-        if(maxDigits==6 && bonusCategoryID == 2 && gameClear.bonus[1]>= 1000000)
+        // changes. It keeps drawing the bonus and loads no table.
+        if(bonusCategoryID == 2 && gameClear.bonus[1]>= 1000000)
         {
             maxDigits = 7;
+            dataSetup = true;
             return gameClear.bonus;
         }
         if(maxDigits==6)

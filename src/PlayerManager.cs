@@ -101,6 +101,7 @@ public class PlayerManager : MonoBehaviour {
     if(highScore==null)return -1;
     for(int i=0;i<4;i++){
       if(pts>highScore[i]){
+          System.Array.Copy(highScore,i,highScore,i+1,highScore.Length-i-1);
           highScore[i]=pts;
           return i;
       }

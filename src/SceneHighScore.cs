@@ -53,6 +53,7 @@ public class SceneHighScore : MonoBehaviour{
       nameEntry[rank].text = "";
       nameEntry[rank].interactable = false;
       WriteSaveDataHS();
+      GameFile.EraseTempFile();
     }
     public bool NameEntryInteractable(){
       return nameEntry[rank].interactable;

@@ -89,9 +89,14 @@ public class HostTests : FreshStart {
         Assert.Contains("scene Game\nshown: player mainUI helpC stage2 gimic_1 light1\nscore 03000  hp 20  power 1", screen);
         Assert.Contains("audio: Stage2", screen);
 
-        Assert.Contains("shown: mainUI gameClearUI stage2 light1 bonusUI", ClearStage(host));
+        // A technique bonus of a million widens the total; the clear keeps the stage's hp and power.
+        Play(host, "set PlayerManager.hp 5", "set PlayerManager.getBonus 10");
+        screen = ClearStage(host);
+        Assert.Contains("shown: mainUI gameClearUI stage2 light1 bonusUI", screen);
+        Assert.Contains("score 13500  hp  5  power 5", screen);
+        Assert.Contains("total 105000-", screen);
         screen = Play(host, "call SceneGameClear.PutSelectResult", "wait 1.2");
-        Assert.Contains("shown: player mainUI helpC stage3 gimic_1 gimic_2 gimic_3 light2\nscore 05000  hp 20  power 1", screen);
+        Assert.Contains("shown: player mainUI helpC stage3 gimic_1 gimic_2 gimic_3 light2\nscore 13500  hp  5  power 1", screen);
         Assert.Contains("audio: Stage3", screen);
     }
 
@@ -111,8 +116,8 @@ public class HostTests : FreshStart {
         Assert.Contains("1.  200000 ルヴィ\n2.  200000 Priscilla  entry: Name Entry（10文字まで）\n3.  150000 Priscilla\n", screen);
         Assert.Contains("audio: Ranked", screen);
         Assert.Contains("2.  200000 Bob\n", host.Run("type Bob"));
-        host.Run("set GeneralSettingManager.erazeTempFile true");
 
+        // The saved name ends the game, so the next start opens the title and ranks nothing again.
         screen = Play(new GameHost(), "down", "space", "wait 1.2");
         Assert.Contains("1.  200000 ルヴィ\n2.  200000 Bob\n3.  150000 Priscilla\n", screen);
     }
@@ -155,7 +160,10 @@ public class HostTests : FreshStart {
 
     [Fact]
     public void SaveDataAndInspectorSettings() {
-        new GameHost().Run("wait 0.1");
+        GameFile.Save("SaveData", "unreadable");
+        var first = new GameHost();
+        first.Run("wait 0.1");
+        Assert.Equal(new PlayerInfos().scores, first.gameManager.scores);
         string key = "A7c3F9e1host-example-key5dB8e2F4";
         SaveData saved = SaveData.CreateFromJSON(GameFile.Load("SaveData", key));
         Assert.True(GameFile.CheckSum(saved));
