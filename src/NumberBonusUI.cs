@@ -63,7 +63,7 @@ public class NumberBonusUI : MonoBehaviour
         score[2] = 100000;
         score[3] = 50000;
         score[4] = 30000;
-        // Seven-digit instances load their data once.
+        // Seven-digit table instances load their data once; a widened bonus does not.
         if(maxDigits == 7 && dataSetup == false) {
             SetupData();
         }
