@@ -43,7 +43,7 @@ public class GameManager : MonoBehaviour {
     CriAtomExPlayback playback;
     private static int nextScene = 1;
     public float sec = 0;
-    public int blocks2 = 0;
+    public int restBlockCount = 0;
     //ステージ管理
     public int stageId = 0;
     public int bgmId;
@@ -124,8 +124,8 @@ public class GameManager : MonoBehaviour {
     }
     /// <summary>
     /// MakeStage must run first: it fills blocks for the current stageId, which RestBlocks and
-    /// DestroyAllBlocks then count. DestroyAllBlocks also sets blocks2, which UpdateHelp reads at
-    /// the end of the frame.
+    /// AllBlocksDestroyed then count. AllBlocksDestroyed also sets restBlockCount, which UpdateHelp
+    /// reads at the end of the frame.
     /// </summary>
     private void UpdateGameScene() {
         MakeStage();
@@ -136,7 +136,7 @@ public class GameManager : MonoBehaviour {
 
         RestBlocks();
         // The plr.gameClear check keeps GameClear from repeating while that flag is set.
-        if (DestroyAllBlocks() && !plr.gameClear) {
+        if (AllBlocksDestroyed() && !plr.gameClear) {
             GameClear();
         }
         // The popup opens only when it is hidden, so the 1.5 s timer is not restarted every frame.
@@ -361,14 +361,14 @@ public class GameManager : MonoBehaviour {
         }
     }
     /// <summary>
-    /// Uses blocks2 from this frame's DestroyAllBlocks. helpB keeps its last state while helpC is
-    /// shown.
+    /// Uses restBlockCount from this frame's AllBlocksDestroyed. helpB keeps its last state while
+    /// helpC is shown.
     /// </summary>
     private void UpdateHelp() {
-        helpA.SetActive(blocks2 > 0 && plr.onForce == false);
-        helpC.SetActive(blocks2 > 0 && plr.onForce && plr.ballStart == false);
+        helpA.SetActive(restBlockCount > 0 && plr.onForce == false);
+        helpC.SetActive(restBlockCount > 0 && plr.onForce && plr.ballStart == false);
         if (helpC.activeSelf == false) {
-            helpB.SetActive(blocks2 > 0 && plr.onForce);
+            helpB.SetActive(restBlockCount > 0 && plr.onForce);
         }
     }
 
@@ -377,14 +377,14 @@ public class GameManager : MonoBehaviour {
     /// as descending. Example: {500,400,300,200,100} with score 350 gives 2.
     /// </summary>
     public int PreSearchRank() {
-        int returnCL = -1;
+        int rank = -1;
         for (int i = 0; i < 5; i++) {
             if (plr.score > scores[i]) {
-                returnCL = i;
+                rank = i;
                 break;
             }
         }
-        return returnCL;
+        return rank;
     }
 
     /// <summary>
@@ -486,9 +486,9 @@ public class GameManager : MonoBehaviour {
     private void MakeSaveData() {
         //編集用パスフレーズ
         string codeB = gsm.code1 + gsm.mainCode + gsm.code2;
-        PlayerInfos saveData = new PlayerInfos();
-        GameFile.Save("SaveData", GameFile.MakeSaveData(saveData, codeB));
-        saveData.scores.CopyTo(scores, 0);
+        PlayerInfos infos = new PlayerInfos();
+        GameFile.Save("SaveData", GameFile.MakeSaveData(infos, codeB));
+        infos.scores.CopyTo(scores, 0);
     }
     private void ReadSaveData() {
         string codeB = gsm.code1 + gsm.mainCode + gsm.code2;
@@ -519,16 +519,16 @@ public class GameManager : MonoBehaviour {
         Log.Int(infos.scores);
     }
     /// <summary>
-    /// Also caches the active count in blocks2. An empty blocks array counts as cleared.
+    /// Also caches the active count in restBlockCount. An empty blocks array counts as cleared.
     /// </summary>
-    private bool DestroyAllBlocks() {
-        blocks2 = 0;
+    private bool AllBlocksDestroyed() {
+        restBlockCount = 0;
         foreach(var b in blocks) {
             if (b.gameObject.activeSelf == true) {
-                blocks2++; 
+                restBlockCount++; 
             }
         }
-        if(blocks2 > 0) {
+        if(restBlockCount > 0) {
             return false;
         } else {
             return true;
@@ -538,7 +538,7 @@ public class GameManager : MonoBehaviour {
     private float _startTime;
     private void UpdateViewTime() {
         // Real time ignores Time.timeScale, so the popup hides 1.5 s after opening even when the
-        // game is paused. PutBonus(0) stops line 123 from reopening it.
+        // game is paused. PutBonus(0) stops UpdateGameScene from reopening it.
         if (Time.realtimeSinceStartup - _startTime >= 1.5f) {
             gameEventUI.SetActive(false);
             plr.PutBonus(0);

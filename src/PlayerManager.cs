@@ -83,7 +83,7 @@ public class PlayerManager : MonoBehaviour {
   }
   public void CheckEraseBlock()
   {   
-      if(20-gameManager.blocks2>=scTable[atk] && atk<5){
+      if(20-gameManager.restBlockCount>=scTable[atk] && atk<5){
           atk=atk+1;
       }
 
