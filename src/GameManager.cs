@@ -73,7 +73,7 @@ public class GameManager : MonoBehaviour {
             MakeSaveData();
         }
 
-        atomSrc = (CriAtomSource)GetComponent("CriAtomSource");
+        atomSrc = GetComponent<CriAtomSource>();
 
         if (scene.Scene() == "Hi-Score") {
             atomSrc.Stop();
@@ -234,7 +234,6 @@ public class GameManager : MonoBehaviour {
             if (viewHiScore == false) {
                 audioChange = true;
             }
-            viewHiScore = false;
         }
     }
     public void PlayCollisionSE(int id) {
@@ -271,8 +270,7 @@ public class GameManager : MonoBehaviour {
     /// Attack is always stored as 1.
     /// </summary>
     public void WriteTempData(int mode) {
-        int id = 0;
-        id += stageId;
+        int id = stageId;
         // Past the last stage with no rank (preRank < 0), stage 0 is stored instead.
         if (stageId > 2 && preRank < 0) {
             id = 0;
@@ -280,9 +278,7 @@ public class GameManager : MonoBehaviour {
 
       
         string codeB = gsm.code1 + gsm.mainCode + gsm.code2;
-        string[] sceneNames = new string[]{"Game", "Title", "Hi-Score" };
         PlayerInfos plrData = new PlayerInfos();
-        SaveData saveData = new SaveData();
 
         if (mode == 0) {
             plrData.sceneName = "Game";

@@ -63,7 +63,6 @@ namespace UnityEngine {
         public Transform transform => gameObject.transform;
         public string name { get => gameObject.name; set => gameObject.name = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public Component GetComponent(string type) => gameObject.components.FirstOrDefault(c => c.GetType().Name == type);
     }
 
     public class MonoBehaviour : Component {
