@@ -24,7 +24,7 @@ public class NumberBonusUI : MonoBehaviour
     public SceneManagerOrg scene;
     public PlayerManager player;
     private int[] values(){
-        int[] nflg = new int[10];
+        int[] errorValues = new int[10];
         // Crossing one million widens this instance to 7 digits for good, since maxDigits itself
         // changes. It keeps drawing the bonus and loads no table.
         if(bonusCategoryID == 2 && gameClear.bonus[1]>= 1000000)
@@ -42,7 +42,7 @@ public class NumberBonusUI : MonoBehaviour
             // playerInfos is only set once SetupData loads SaveData with a matching checksum.
             return playerInfos.scores;
         }
-        return nflg;//エラー検知用
+        return errorValues;//エラー検知用
     }
     public int[] score = new int[5];
     private int rank;
@@ -135,16 +135,16 @@ public class NumberBonusUI : MonoBehaviour
     /// </summary>
     private void PuttoRank() {
         int next = 0;
-        int[] sbDst = { 0, 0, 0, 0, 0 };
-        string[] sbDstStr= { "", "", "", "", "" };
-        playerInfos.scores.CopyTo(sbDst, 0);
-        playerInfos.names.CopyTo(sbDstStr, 0);
+        int[] savedScores = { 0, 0, 0, 0, 0 };
+        string[] savedNames= { "", "", "", "", "" };
+        playerInfos.scores.CopyTo(savedScores, 0);
+        playerInfos.names.CopyTo(savedNames, 0);
 
         if (rank < 4 && rank > -1) {
             for (int i = rank; i < 4; i++) {
                 next = i + 1;
-                playerInfos.scores[next] = sbDst[i];
-                playerInfos.names[next] = sbDstStr[i];
+                playerInfos.scores[next] = savedScores[i];
+                playerInfos.names[next] = savedNames[i];
             }
         }
         Debug.Log("==============NBUI============Rank:" + rank);

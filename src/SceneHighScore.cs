@@ -118,16 +118,16 @@ public class SceneHighScore : MonoBehaviour{
       return rnk;
     }
     private void PuttoRank(){
-      int pt=0;
-      int[] scsv = new int[]{0,0,0,0,0};
-      string[] nasv = new string[]{"","","","",""};
-      playerInfos.scores.CopyTo(scsv,0);
-      playerInfos.names.CopyTo(nasv,0);
+      int next=0;
+      int[] savedScores = new int[]{0,0,0,0,0};
+      string[] savedNames = new string[]{"","","","",""};
+      playerInfos.scores.CopyTo(savedScores,0);
+      playerInfos.names.CopyTo(savedNames,0);
       if(rank<4 && rank>-1){
         for(int i=rank;i<4;i++){
-          pt=i+1;
-          playerInfos.scores[pt]=scsv[i];
-          playerInfos.names[pt]=nasv[i];
+          next=i+1;
+          playerInfos.scores[next]=savedScores[i];
+          playerInfos.names[next]=savedNames[i];
         }
       }
       if(rank<5 && rank>-1){
