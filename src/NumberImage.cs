@@ -29,8 +29,7 @@ public class NumberImage : MonoBehaviour
         }
     }
     private void UpdateNumber() {
-        string thisName = this.name;
-        switch (thisName) {
+        switch (this.name) {
         case "Image (2)":
             DrawDigitImage(4);
             break;

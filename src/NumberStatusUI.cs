@@ -28,8 +28,7 @@ public class NumberStatusUI : MonoBehaviour
         }
     }
     private void UpdateNumber() {
-        string thisName = this.name;
-        switch (thisName) {
+        switch (this.name) {
             case "StateHP":
                 DrawDigitImage(0);
                 break;
