@@ -5,6 +5,8 @@ using System;
 static class Program {
     static void Main(string[] args) {
         if (args.Length > 0) UnityEngine.Application.persistentDataPath = args[0];
+        // As the player does, the save folder is made when it is missing.
+        System.IO.Directory.CreateDirectory(UnityEngine.Application.persistentDataPath);
         var host = new GameHost();
         string line;
         while (!host.quit && (line = Console.ReadLine()) != null) {
